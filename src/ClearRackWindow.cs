@@ -15,7 +15,7 @@ public class ClearRackWindow : MonoBehaviour
     }
 
     public void showWindow() {
-        if (LevelManager.manager.playbackState== PlaybackState.Edit) { 
+        if (LevelManager.manager.playbackState== PlaybackState.stopped) { 
             gameObject.SetActive(true);
         }
     }
@@ -26,13 +26,13 @@ public class ClearRackWindow : MonoBehaviour
     }
 
     public void deleteAllCables() {
-        if (LevelManager.manager.playbackState == PlaybackState.Edit) {
+        if (LevelManager.manager.playbackState == PlaybackState.stopped) {
             LevelManager.manager.deleteAllCables();
         }
     }
 
     public void deleteAllModules() {
-        if (LevelManager.manager.playbackState == PlaybackState.Edit)
+        if (LevelManager.manager.playbackState == PlaybackState.stopped)
         {
             LevelManager.manager.deleteAllModules();
         }

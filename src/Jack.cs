@@ -36,7 +36,7 @@ public class Jack : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
     // Update is called once per frame
     void Update()
     {
-        if (patchEnd == null || LevelManager.manager.playbackState == LevelManager.PlaybackState.STOP)
+        if (patchEnd == null || LevelManager.manager.playbackState == PlaybackState.stopped)
         {
             if (debugText)
             {
@@ -107,7 +107,7 @@ public class Jack : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
         }
         
 
-        if (LevelManager.manager.cablesLocked || LevelManager.manager.playbackState != LevelManager.PlaybackState.STOP)
+        if (LevelManager.manager.cablesLocked || LevelManager.manager.playbackState != PlaybackState.stopped)
         {
             LevelManager.manager.highlighter1.GetComponent<Image>().color = Color.clear;
             LevelManager.manager.highlighter2.GetComponent<Image>().color = Color.clear;

@@ -107,7 +107,7 @@ public class Knob : MonoBehaviour, IDragHandler, IEndDragHandler, IPointerEnterH
 
         if (inputField)
         {
-            if (LevelManager.manager.playbackState == LevelManager.PlaybackState.STOP)
+            if (LevelManager.manager.playbackState == PlaybackState.stopped)
             {
                 inputField.gameObject.SetActive(true);
                 if (minText)
@@ -141,7 +141,7 @@ public class Knob : MonoBehaviour, IDragHandler, IEndDragHandler, IPointerEnterH
             return;
         }
 
-        if (LevelManager.manager.playbackState != LevelManager.PlaybackState.STOP)
+        if (LevelManager.manager.playbackState != PlaybackState.stopped)
         {
             LevelManager.manager.pauseIndicator.gameObject.SetActive(true);
         }
@@ -184,7 +184,7 @@ public class Knob : MonoBehaviour, IDragHandler, IEndDragHandler, IPointerEnterH
             return;
         }
 
-        if (LevelManager.manager.controlsLocked || (LevelManager.manager.playbackState != LevelManager.PlaybackState.STOP || LevelManager.manager.levelCompleted))
+        if (LevelManager.manager.controlsLocked || (LevelManager.manager.playbackState != PlaybackState.stopped || LevelManager.manager.levelCompleted))
         {
             return;
         }
@@ -224,7 +224,7 @@ public class Knob : MonoBehaviour, IDragHandler, IEndDragHandler, IPointerEnterH
             return;
         }
 
-        if (LevelManager.manager.controlsLocked || (LevelManager.manager.playbackState != LevelManager.PlaybackState.STOP || LevelManager.manager.levelCompleted))
+        if (LevelManager.manager.controlsLocked || (LevelManager.manager.playbackState != PlaybackState.stopped || LevelManager.manager.levelCompleted))
         {
             return;
         }
@@ -255,7 +255,7 @@ public class Knob : MonoBehaviour, IDragHandler, IEndDragHandler, IPointerEnterH
         parentModule.onControlEnter(this);
         LevelManager.manager.targetHighlight1 = GetComponent<RectTransform>();
         LevelManager.manager.targetHighlight2 = null;
-        if (LevelManager.manager.controlsLocked || LevelManager.manager.playbackState != LevelManager.PlaybackState.STOP)
+        if (LevelManager.manager.controlsLocked || LevelManager.manager.playbackState != PlaybackState.stopped)
         {
             LevelManager.manager.highlighter1.GetComponent<Image>().color = Color.clear;
         }
@@ -300,7 +300,7 @@ public class Knob : MonoBehaviour, IDragHandler, IEndDragHandler, IPointerEnterH
             return;
         }
 
-        if (LevelManager.manager.controlsLocked || (LevelManager.manager.playbackState != LevelManager.PlaybackState.STOP || LevelManager.manager.levelCompleted))
+        if (LevelManager.manager.controlsLocked || (LevelManager.manager.playbackState != PlaybackState.stopped || LevelManager.manager.levelCompleted))
         {
             return;
         }

@@ -115,6 +115,7 @@ public class MainMenu : MonoBehaviour {
             }
             else {
                 audioSettingsText.text = "All Audio: Off";
+                AudioListener.volume = 0;
             }
         }
 

@@ -66,7 +66,7 @@ public class ModuleInterfacingHandler : MonoBehaviour, IBeginDragHandler, IDragH
             return;
         }
 
-        if(LevelManager.manager.playbackState != PlaybackState.STOP)
+        if(LevelManager.manager.playbackState != PlaybackState.stopped)
         {
             LevelManager.manager.pauseIndicator.gameObject.SetActive(true);
             return;
@@ -86,7 +86,7 @@ public class ModuleInterfacingHandler : MonoBehaviour, IBeginDragHandler, IDragH
         }
         
         //do not highlight self if moudle position is Locked or rack locked or is playing
-        if(positionLocked || LevelManager.manager.rackLocked || LevelManager.manager.playbackState != PlaybackState.STOP)
+        if(positionLocked || LevelManager.manager.rackLocked || LevelManager.manager.playbackState != PlaybackState.stopped)
         {
             LevelManager.manager.highlighter1.GetComponent<Image>().color = Color.clear;
         }
@@ -100,7 +100,7 @@ public class ModuleInterfacingHandler : MonoBehaviour, IBeginDragHandler, IDragH
             return;
         }
 
-        if (LevelManager.manager.currHeldPatchCableEnd != null || LevelManager.manager.rackLocked || LevelManager.manager.playbackState != PlaybackState.STOP || LevelManager.manager.levelCompleted)
+        if (LevelManager.manager.currHeldPatchCableEnd != null || LevelManager.manager.rackLocked || LevelManager.manager.playbackState != PlaybackState.stopped || LevelManager.manager.levelCompleted)
         {
             return;
         }
@@ -280,7 +280,7 @@ public class ModuleInterfacingHandler : MonoBehaviour, IBeginDragHandler, IDragH
 
         LevelManager.manager.highlighter1.GetComponent<Image>().color = Color.blue;
 
-        if (LevelManager.manager.currHeldPatchCableEnd != null || LevelManager.manager.rackLocked || LevelManager.manager.playbackState != PlaybackState.STOP)
+        if (LevelManager.manager.currHeldPatchCableEnd != null || LevelManager.manager.rackLocked || LevelManager.manager.playbackState != PlaybackState.stopped)
         {
             return;
         }
@@ -336,7 +336,7 @@ public class ModuleInterfacingHandler : MonoBehaviour, IBeginDragHandler, IDragH
         LevelManager.manager.targetHighlight1 = GetComponent<RectTransform>();
         LevelManager.manager.targetHighlight2 = null;
 
-        if (positionLocked || LevelManager.manager.rackLocked || LevelManager.manager.playbackState != PlaybackState.STOP)
+        if (positionLocked || LevelManager.manager.rackLocked || LevelManager.manager.playbackState != PlaybackState.stopped)
         {
             LevelManager.manager.highlighter1.GetComponent<Image>().color = Color.clear;
             return;

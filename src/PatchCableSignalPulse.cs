@@ -65,7 +65,7 @@ public class PatchCableSignalPulse : MonoBehaviour
         if (patchCable.end2.patchPoint.connection == null){
             return;
         }
-        if(patchCable.end1.patchPoint.connection.connectionType == connectionType.input){
+        if(patchCable.end1.patchPoint.connection.connectionType == ConnectionType.input){
             target = patchCable.end1.gameObject;
             start = patchCable.end2.gameObject;
         }else{

@@ -60,7 +60,7 @@ public class SignalDelay : ModuleBase
 
     void Update()
     {
-        if (LevelManager.manager.playbackState == PlaybackState.STOP)
+        if (LevelManager.manager.playbackState == PlaybackState.stopped)
         {
             int c = controls[0].getCurrValue();
 

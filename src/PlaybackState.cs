@@ -1,6 +1,0 @@
-using UnityEngine;
-
-public enum PlaybackState
-{
-    stopped, playing, paused
-}

@@ -7,7 +7,7 @@ public class SignalDelay : ModuleBase
 
     public override void onStartPlayback()
     {
-        for (int i = 0; i < buffer.Count - 1; i++)
+        for (int i = 0; i < buffer.Count; i++)
         {
             buffer[i] = 0;
         }

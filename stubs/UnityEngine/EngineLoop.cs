@@ -34,7 +34,6 @@ namespace UnityEngine
             Resources.assets.Clear();
             Input.reset();
             Time.time = 0;
-            Time.frameCount = 0;
             Screen.reset();
             AudioListener.volume = 1f;
             Random.rng = new System.Random();
@@ -145,7 +144,6 @@ namespace UnityEngine
             flushDestroyed();
             Input.endFrame();
             Time.time += Time.deltaTime;
-            Time.frameCount++;
             loadPendingScene();
         }
 

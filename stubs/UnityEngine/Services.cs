@@ -25,15 +25,9 @@ namespace UnityEngine
     {
         public static float deltaTime { get { return 1f / 60f; } }
         public static float time { get; internal set; }
-        public static int frameCount { get; internal set; }
     }
 
-    public enum KeyCode
-    {
-        None, Backspace, Tab, Return, Escape, Space, Delete,
-        UpArrow, DownArrow, RightArrow, LeftArrow,
-        F1, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12
-    }
+    public enum KeyCode { Return, Escape, Space, F8, F9, F10, F11 }
 
     public static class Input
     {
@@ -107,7 +101,7 @@ namespace UnityEngine
         public static void DeleteKey(string key) { if (values.Remove(key)) save(); }
     }
 
-    public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
+    public enum FullScreenMode { FullScreenWindow, Windowed }
 
     public struct Resolution
     {

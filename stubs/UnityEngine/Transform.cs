@@ -43,7 +43,6 @@ namespace UnityEngine
             return children[index];
         }
 
-
         public int GetSiblingIndex()
         {
             return m_Parent != null ? m_Parent.children.IndexOf(this) : EngineLoop.rootList(gameObject).IndexOf(gameObject);

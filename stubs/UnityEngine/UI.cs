@@ -13,8 +13,6 @@ namespace UnityEngine.Events
     {
         internal List<Delegate> calls = new List<Delegate>();
 
-        public void RemoveAllListeners() { calls.Clear(); }
-
         // A listener bound to a component inside a cloned hierarchy is bound to that component's clone.
         internal UnityEventBase cloneFor(Dictionary<Object, Object> map)
         {
@@ -32,7 +30,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { calls.Add(call); }
-        public void RemoveListener(UnityAction call) { calls.Remove(call); }
         public void Invoke() { foreach (Delegate d in calls.ToArray()) ((UnityAction)d)(); }
     }
 
@@ -40,7 +37,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
         public void Invoke(T0 arg0) { foreach (Delegate d in calls.ToArray()) ((UnityAction<T0>)d)(arg0); }
     }
 }
@@ -92,7 +88,6 @@ namespace UnityEngine.UI
     public class RawImage : MaskableGraphic
     {
         public Rect uvRect = new Rect(0, 0, 1, 1);
-        public Texture texture;
     }
 
     public class Text : MaskableGraphic
@@ -262,7 +257,7 @@ namespace TMPro
     using UnityEngine.UI;
 
     [Flags]
-    public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16, SmallCaps = 32, Strikethrough = 64 }
+    public enum FontStyles { Normal = 0, Underline = 4 }
 
     public class TMP_Text : MaskableGraphic
     {

@@ -33,7 +33,7 @@ public class RuleTests : Game
         Assert.Equal(new[] { 8, 6, 8 }, lm.rackRows.Select(r => r.getUsedRackUnits()));
         Assert.NotNull(find("SRC 3"));
         Assert.Null(find("OUT 2"));
-        Assert.Equal(3, count<WaveformGraph>("Graphs") - 1);
+        Assert.Equal(4, count<WaveformGraph>("Graphs")); // three SRC graphs and one OUT graph
     }
 
     [Fact]

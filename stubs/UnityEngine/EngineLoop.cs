@@ -131,7 +131,7 @@ namespace UnityEngine
         }
 
         // One frame: Start, pointer events, Update, layout, then destruction and a pending scene load.
-        public static void frame()
+        static void frame()
         {
             runStarts();
             Pointer.process();

@@ -191,7 +191,7 @@ public class MainMenu : MonoBehaviour {
         {
             PlayerPrefs.SetInt("UnlockedLevel", 100);
             PlayerPrefs.SetInt("CompletedLevel", 100);
-            foreach(LevelSelectButton button in levelList.transform.GetComponentsInChildren<LevelSelectButton>()) {
+            foreach(LevelSelectButton button in levelList.transform.GetComponentsInChildren<LevelSelectButton>(true)) {
                 button.init();
             }
         }
@@ -405,7 +405,7 @@ public class MainMenu : MonoBehaviour {
         PlayerPrefs.DeleteKey("BestCableCount_default");
         PlayerPrefs.DeleteKey("BestRUCount_default");
 
-        foreach(LevelSelectButton button in levelList.transform.GetComponentsInChildren<LevelSelectButton>()) {
+        foreach(LevelSelectButton button in levelList.transform.GetComponentsInChildren<LevelSelectButton>(true)) {
             button.init();
         }
     }

@@ -92,20 +92,26 @@ public class JobTests : Game
     [Fact]
     public void DeleteProgressAndUnlockAllLevels()
     {
-        savePrefs("UnlockedLevel", 2, "CompletedLevel", 2, "BestModCount_Gate", 1, "MusicEnabled", 0);
-        play("click Level Select\nclick Delete Progress\nclick Yes", 3);
-        Assert.NotNull(find("Progress Deleted Menu"));
+        savePrefs("UnlockedLevel", 2, "CompletedLevel", 2, "BestModCount_Gate", 1, "MusicEnabled", 0,
+            "BestModCount_Signal Path", 0, "BestRUCount_Signal Path", 0, "BestCableCount_Signal Path", 1);
+        play("click Level Select\nclick Delete Progress\nclick Yes\nshow Progress Deleted Menu\nclick Back", 3);
+        Assert.NotEmpty(shown("Progress Deleted Menu"));
         Assert.False(PlayerPrefs.HasKey("UnlockedLevel"));
         Assert.False(PlayerPrefs.HasKey("CompletedLevel"));
         Assert.False(PlayerPrefs.HasKey("BestModCount_Gate"));
         Assert.Equal(0, PlayerPrefs.GetInt("MusicEnabled"));
+        // The hidden level list is refreshed too.
+        Assert.Equal(new[] { true, false, false }, get<Transform>("Level List").GetComponentsInChildren<Button>().Select(b => b.interactable));
+        Assert.Equal("NONE", text("Level Select Menu/Module Count"));
+        Assert.Equal("NONE", text("Level Select Menu/Cable Count"));
 
         play("click Level Select\nclick Unlock All", 3);
         Assert.All(get<Transform>("Level List").GetComponentsInChildren<Button>(), b => Assert.True(b.interactable));
 
         savePrefs();
-        play("key F11", 3);
+        play("click Level Select\nclick Back\nkey F11\nclick Level Select", 3);
         Assert.Equal(100, PlayerPrefs.GetInt("UnlockedLevel"));
+        Assert.True(get<Transform>("Level List").GetComponentsInChildren<Button>()[2].interactable);
     }
 
     [Fact]

@@ -132,16 +132,21 @@ namespace UnityEngine
 
         public T[] GetComponentsInChildren<T>()
         {
+            return GetComponentsInChildren<T>(false);
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
             var found = new List<T>();
-            if (activeInHierarchy) collect(this, found);
+            if (includeInactive || activeInHierarchy) collect(this, found, includeInactive);
             return found.ToArray();
         }
 
-        static void collect<T>(GameObject go, List<T> found)
+        static void collect<T>(GameObject go, List<T> found, bool includeInactive)
         {
-            if (!go.m_Active || go.destroyed) return;
+            if ((!go.m_Active && !includeInactive) || go.destroyed) return;
             foreach (Component c in go.components) if (c is T t && !c.destroyed) found.Add(t);
-            foreach (Transform child in go.m_Transform.children) collect(child.m_GameObject, found);
+            foreach (Transform child in go.m_Transform.children) collect(child.m_GameObject, found, includeInactive);
         }
 
         public T GetComponentInParent<T>()
@@ -165,6 +170,7 @@ namespace UnityEngine
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
         public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
     }
 

@@ -73,7 +73,7 @@ public class AudioManager : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (BGM.volume < bgmVol && !fadedIn && PlayerPrefs.GetInt("MusicEnabled") == 1)
+        if (BGM.volume < bgmVol && !fadedIn && PlayerPrefs.GetInt("MusicEnabled", 1) == 1)
         {
             BGM.volume += (Time.deltaTime * (bgmVol) / 2);
             if (BGM.volume >= bgmVol)

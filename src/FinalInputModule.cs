@@ -210,7 +210,7 @@ public class FinalInputModule : ModuleBase
    
     public override void onJackExit(Jack jack)
     {
-        base.onJackEnter(jack);
+        base.onJackExit(jack);
 
         for (int i = 0; i < inputs.Count; i++)
         {

@@ -89,7 +89,7 @@ public class FinalOutputModule : ModuleBase
 
     public override void onJackExit(Jack jack)
     {
-        base.onJackEnter(jack);
+        base.onJackExit(jack);
 
         for (int i = 0; i < outputs.Count; i++)
         {

@@ -47,7 +47,7 @@ public class Jack : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
                 debugTextBG.gameObject.SetActive(false);
             }
         }
-        else if (patchEnd != null)
+        else if (patchEnd != null && debugTextOn)
         {
             if (debugText)
             {

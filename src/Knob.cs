@@ -194,7 +194,7 @@ public class Knob : MonoBehaviour, IDragHandler, IEndDragHandler, IPointerEnterH
             AudioManager.manager.playKnobDetent(-1);
             if (detents > 0)
             {
-                currPos += (1f / detents);
+                currPos += (1f / Mathf.Max(1, detents - 1));
             }
             else if (detents <= 0)
             {
@@ -206,7 +206,7 @@ public class Knob : MonoBehaviour, IDragHandler, IEndDragHandler, IPointerEnterH
             AudioManager.manager.playKnobDetent(-1);
             if (detents > 0)
             {
-                currPos -= (1f / detents);
+                currPos -= (1f / Mathf.Max(1, detents - 1));
             }
             else if (detents <= 0)
             {

@@ -382,13 +382,13 @@ public class LevelCompleteWindow : MonoBehaviour
                     }
                     else
                     {
-                        if (Random.Range(0f, 0.5f) > 0.5f)
+                        if (Random.Range(0f, 1f) > 0.5f)
                         {
                             newText += storyOutroText.text[i];
                         }
                         else
                         {
-                            newText += randCharBuf[Random.Range(0, randCharBuf.Length-1)];
+                            newText += randCharBuf[Random.Range(0, randCharBuf.Length)];
                         }
                     }
                 }
@@ -428,7 +428,7 @@ public class LevelCompleteWindow : MonoBehaviour
                 newStr += " ";
                 continue;
             }
-            newStr += randCharBuf[Random.Range(0, randCharBuf.Length-1)];
+            newStr += randCharBuf[Random.Range(0, randCharBuf.Length)];
         }
         
         storyOutroText.text = newStr;

@@ -441,12 +441,12 @@ public class MainMenu : MonoBehaviour {
 
     }
 
-    //get the resolution, which will be different from Screen.currentResolution when in windowed mode
+    //get the resolution, which will be different from Screen.currentResolution when in windowed or borderless mode
     public Resolution getCurrResolution() {
         Resolution tempResolution;
-        // In windowed mode this uses the window's own size, since Screen.currentResolution gives
-        // the display's.
-        if (Screen.fullScreenMode== FullScreenMode.Windowed) {
+        // Outside exclusive full screen this uses the window's own size, since Screen.currentResolution
+        // gives the display's.
+        if (Screen.fullScreenMode!= FullScreenMode.ExclusiveFullScreen) {
             tempResolution = new Resolution();
             tempResolution.width = Screen.width;
             tempResolution.height = Screen.height;

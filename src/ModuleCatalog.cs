@@ -14,7 +14,7 @@ public class ModuleCatalog : MonoBehaviour, IScrollHandler
 
     void Start()
     {
-        catalogAreaHeight = catalog.GetComponent<RectTransform>().rect.height;
+        catalogAreaHeight = catalog.GetComponent<RectTransform>().rect.width;
     }
 
     void Update()

@@ -225,13 +225,13 @@ public class ModuleInterfacingHandler : MonoBehaviour, IBeginDragHandler, IDragH
                 this.transform.SetParent(currRow.transform);
                 this.transform.SetSiblingIndex(insertIdx);
 
-                if(currRow.transform.GetChild(transform.GetSiblingIndex() + rackUnits) != null && 
+                if(transform.GetSiblingIndex() + rackUnits < currRow.transform.childCount && 
                     currRow.transform.GetChild(transform.GetSiblingIndex() + rackUnits).GetComponent<ModuleInterfacingHandler>().isRail)
                 {
                     Debug.Log("Rail Remove 2 " + currRow.transform.GetChild(transform.GetSiblingIndex() + 1).name);
                     currRow.removeRailObjects(rackUnits, transform.GetSiblingIndex() + 1);
                 }
-                else if (currRow.transform.GetChild(transform.GetSiblingIndex() - 1) != null && 
+                else if (transform.GetSiblingIndex() > 0 && 
                     currRow.transform.GetChild(transform.GetSiblingIndex() - 1).GetComponent<ModuleInterfacingHandler>().isRail)
                 {
                     Debug.Log("Rail Remove 1 " + currRow.transform.GetChild(transform.GetSiblingIndex() - 1).name);

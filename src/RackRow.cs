@@ -105,7 +105,7 @@ public class RackRow : MonoBehaviour
         int avail = 0;
 
         //determine pos of module before and after target index
-        while (start > 0 && (transform.GetChild(start).GetComponent<ModuleInterfacingHandler>().isRail || (ignoreMod != null && transform.GetChild(start) == ignoreMod.transform)))
+        while (start >= 0 && (transform.GetChild(start).GetComponent<ModuleInterfacingHandler>().isRail || (ignoreMod != null && transform.GetChild(start) == ignoreMod.transform)))
         {
             start--;
         }
@@ -186,7 +186,7 @@ public class RackRow : MonoBehaviour
         Vector2Int regionClosestX = new Vector2Int(-1, -1);
         int minDist = -1;
         foreach(Vector2Int region in regions) {
-            if (region.x >= targetIndex && region.y < targetIndex) {
+            if (targetIndex >= region.x && targetIndex < region.y) {
                 regionClosestX = region;
                 break;
             } else if (regionClosestX.x == -1) {
@@ -289,9 +289,9 @@ public class RackRow : MonoBehaviour
                 }
             } else {
                 //backtrack until the nonrail module is no longer unreachable
-                if (pos == 0)
+                if (pos == 0 && transform.childCount > 1 && transform.GetChild(1).GetComponent<ModuleInterfacingHandler>().isRail)
                 {
-                    while (transform.GetChild(pos + 1).GetComponent<ModuleInterfacingHandler>().isRail)
+                    while (pos + 1 < transform.childCount && transform.GetChild(pos + 1).GetComponent<ModuleInterfacingHandler>().isRail)
                     {
                         pos++;
                     }

@@ -2,6 +2,7 @@
 using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -17,9 +18,18 @@ public class JobTests : Game
             .Select(m => int.Parse(m.Groups[1].Value, NumberStyles.HexNumber) / 255f).ToArray();
     }
 
+    // Debug puzzle: catalog item i (at x 115 + 160 i) dropped at x, y.
+    static string place(int item, int x, int y)
+    {
+        return openCatalog + "move " + (115 + 160 * item) + " 140\ndown\nmove " + x + " " + y + "\nmove " + (x + 1) + " " + y + "\nup\nwait 0.1\n";
+    }
+
     [Fact]
     public void SplashFadesInHoldsAndOutThenOpensTheMainMenu()
     {
+        play("wait 2");
+        Assert.True(AudioManager.manager.BGM.volume > 0);
+
         play("wait 0.5\nshow Splash\nwait 1.5\nshow Splash\nwait 1.5\nshow Splash\nwait 1");
         float[] a = alphas("Canvas/Splash");
         Assert.InRange(a[0], 0.4f, 0.6f);
@@ -160,6 +170,17 @@ public class JobTests : Game
         Assert.NotEqual(placed[0], placed[1]);
         Assert.Null(find("Mult(Clone)"));
         Assert.Equal(26, get<Transform>("Row1").GetComponentsInChildren<ModuleInterfacingHandler>().Count(m => m.isRail));
+
+        // Row1: none or two rails, Mult, NOT, AND, three rails, OR; Mixer, dropped in Row2 as far in,
+        // is dragged onto OR. The drop ends and both rows keep their 40 rack units.
+        foreach (int x in new[] { 400, 460 })
+        {
+            Assert.True(Task.Run(() => play("key F10\nwait 0.1\n" + place(0, x, 620) + place(4, x + 60, 620) + place(5, x + 120, 620) + place(6, x + 270, 620)
+                + place(3, x, 380) + "move Row2/SimpleMixer(Clone)/Title\ndown\nmove " + (x + 290) + " 620\nmove " + (x + 291) + " 620\nup\nwait 0.1", 1)).Wait(60000));
+            Assert.NotNull(find("Row1/SimpleMixer(Clone)"));
+            foreach (string row in new[] { "Row1", "Row2" })
+                Assert.Equal(40, get<Transform>(row).GetComponentsInChildren<ModuleInterfacingHandler>().Sum(m => m.isRail ? 1 : m.rackUnits));
+        }
     }
 
     [Fact]

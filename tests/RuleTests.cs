@@ -153,5 +153,9 @@ public class RuleTests : Game
         Assert.NotNull(find("Click Drag Indicator"));
         Assert.True(get<Scrollbar>("Catalog Scrollbar").value > 0);
         Assert.True(get<Transform>("Catalog Items").localPosition.x < 0);
+
+        // At the end of the wheel the last two of the 13 items are in view.
+        play("key F10\nwait 0.1\n" + openCatalog + "move 960 140\nscroll -20\nwait 0.1", 1);
+        Assert.All(get<Transform>("Catalog Items").GetComponentsInChildren<ModuleCatalogItem>().Skip(11), i => Assert.InRange(i.transform.position.x, 95, 1825));
     }
 }

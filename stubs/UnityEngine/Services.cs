@@ -101,7 +101,7 @@ namespace UnityEngine
         public static void DeleteKey(string key) { if (values.Remove(key)) save(); }
     }
 
-    public enum FullScreenMode { FullScreenWindow, Windowed }
+    public enum FullScreenMode { FullScreenWindow, Windowed, ExclusiveFullScreen }
 
     public struct Resolution
     {

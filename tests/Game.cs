@@ -18,6 +18,12 @@ public abstract class Game : IDisposable
     // The commands that open the module catalog at the bottom edge.
     protected const string openCatalog = "move 960 10\nwait 0.5\n";
 
+    // Opens the catalog and drops item i of the debug puzzle's catalog (at x 115 + 160 i) at x, y.
+    protected static string place(int item, int x, int y)
+    {
+        return openCatalog + "move " + (115 + 160 * item) + " 140\ndown\nmove " + x + " " + y + "\nmove " + (x + 1) + " " + y + "\nup\nwait 0.1\n";
+    }
+
     protected Game()
     {
         Environment.SetEnvironmentVariable("PLAYERPREFS", prefsFile);

@@ -18,12 +18,6 @@ public class JobTests : Game
             .Select(m => int.Parse(m.Groups[1].Value, NumberStyles.HexNumber) / 255f).ToArray();
     }
 
-    // Debug puzzle: catalog item i (at x 115 + 160 i) dropped at x, y.
-    static string place(int item, int x, int y)
-    {
-        return openCatalog + "move " + (115 + 160 * item) + " 140\ndown\nmove " + x + " " + y + "\nmove " + (x + 1) + " " + y + "\nup\nwait 0.1\n";
-    }
-
     [Fact]
     public void SplashFadesInHoldsAndOutThenOpensTheMainMenu()
     {

@@ -8,10 +8,10 @@ using Xunit;
 
 public class RuleTests : Game
 {
-    // Debug puzzle: every module in the catalog, item i at x 115 + 160 i; the module is dropped in Row1.
+    // Debug puzzle: every module in the catalog; the module is dropped in Row1.
     static string debugModuleInRow1(int item)
     {
-        return "key F10\nwait 0.1\n" + openCatalog + "move " + (115 + 160 * item) + " 140\ndown\nmove 1000 620\nmove 1010 620\nup\nmove 960 600\n";
+        return "key F10\nwait 0.1\n" + place(item, 1000, 620) + "move 960 600\n";
     }
 
     static string patch(string from, string to)
@@ -115,8 +115,8 @@ public class RuleTests : Game
     [Fact]
     public void LocksStopModulesCablesAndKnobs()
     {
-        play(debugModuleInRow1(1) + "click Rack Lock\nclick Cable Lock\nclick Control Lock\n" + openCatalog
-            + "move 115 140\ndown\nmove 1000 620\nmove 1010 620\nup\nmove 960 600\n" + patchSrc1ToOut1
+        play(debugModuleInRow1(1) + "click Rack Lock\nclick Cable Lock\nclick Control Lock\n"
+            + place(0, 1000, 620) + "move 960 600\n" + patchSrc1ToOut1
             + "move Row1/Bias(Clone)/Knob\ndown\nmove Row1/Bias(Clone)/Title\nup\nmove Row1/Bias(Clone)/Title\ndown\nmove 960 1000\nup\nwait 0.1", 1);
         Assert.Null(find("Mult(Clone)"));
         Assert.Null(find("Patch Cable(Clone)"));

@@ -7,29 +7,29 @@ public class ModuleCatalog : MonoBehaviour, IScrollHandler
     public Scrollbar scrollbar;
     public HorizontalLayoutGroup catalog;
 
-    private float catalogAreaHeight;
-    private float catalogItemsHeight;
+    private float catalogAreaWidth;
+    private float catalogItemsWidth;
 
     public float scrollMultiplier = 1.5f;
 
     void Start()
     {
-        catalogAreaHeight = catalog.GetComponent<RectTransform>().rect.width;
+        catalogAreaWidth = catalog.GetComponent<RectTransform>().rect.width;
     }
 
     void Update()
     {
-        if(catalogItemsHeight == 0)
+        if(catalogItemsWidth == 0)
         {
-            catalogItemsHeight = catalog.minWidth;
+            catalogItemsWidth = catalog.minWidth;
         
-            if(catalogItemsHeight <= catalogAreaHeight)
+            if(catalogItemsWidth <= catalogAreaWidth)
             {
                 scrollbar.size = 1;
             }
             else
             {
-                scrollbar.size = 1 / (catalogItemsHeight / catalogAreaHeight);
+                scrollbar.size = 1 / (catalogItemsWidth / catalogAreaWidth);
             }
         }
     }
@@ -38,7 +38,7 @@ public class ModuleCatalog : MonoBehaviour, IScrollHandler
     {
         var newPos = catalog.transform.localPosition;
 
-        newPos.x = -val * (catalog.padding.horizontal + (catalogItemsHeight - catalogAreaHeight));
+        newPos.x = -val * (catalog.padding.horizontal + (catalogItemsWidth - catalogAreaWidth));
 
         catalog.transform.localPosition = newPos;
     }

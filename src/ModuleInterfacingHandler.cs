@@ -46,12 +46,12 @@ public class ModuleInterfacingHandler : MonoBehaviour, IBeginDragHandler, IDragH
     {
         if (isRail)
         {
-            GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 30);
+            GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, RackRow.rackUnitSize);
             rackUnits = 0;
             return;
         }
 
-        GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, rackUnits * 30);
+        GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, rackUnits * RackRow.rackUnitSize);
     }
 
     public void OnBeginDrag(PointerEventData data)

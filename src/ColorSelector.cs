@@ -19,14 +19,10 @@ public class ColorSelector : MonoBehaviour
             Button btnC = btn.GetComponent<Button>();
             btnC.onClick.AddListener(onClick);
             ColorBlock cb = btnC.colors;
-            Color highlightedColor = cb.highlightedColor * manager.cableColors[i];
-            cb.highlightedColor = highlightedColor;
-            Color normalColor = cb.normalColor * manager.cableColors[i];
-            cb.normalColor = normalColor;
-            Color pressedColor = cb.pressedColor * manager.cableColors[i];
-            cb.pressedColor = pressedColor;
-            Color selectedColor = cb.selectedColor * manager.cableColors[i];
-            cb.selectedColor = selectedColor;
+            cb.highlightedColor *= manager.cableColors[i];
+            cb.normalColor *= manager.cableColors[i];
+            cb.pressedColor *= manager.cableColors[i];
+            cb.selectedColor *= manager.cableColors[i];
             btnC.colors = cb;
             int index = i;
             btnC.onClick.AddListener(delegate { setColor(index, btnC); });

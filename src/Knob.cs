@@ -36,8 +36,7 @@ public class Knob : MonoBehaviour, IDragHandler, IEndDragHandler, IPointerEnterH
         {
             if (showFloatDebugText)
             {
-                string minTextFloat = minVal.ToString();
-                minText.text = minTextFloat;
+                minText.text = minVal.ToString();
             }
             else
             {
@@ -48,8 +47,7 @@ public class Knob : MonoBehaviour, IDragHandler, IEndDragHandler, IPointerEnterH
         {
             if (showFloatDebugText)
             {
-                string maxTextFloat = maxVal.ToString();
-                maxText.text = maxTextFloat;
+                maxText.text = maxVal.ToString();
             }
             else
             {
@@ -63,7 +61,7 @@ public class Knob : MonoBehaviour, IDragHandler, IEndDragHandler, IPointerEnterH
         if (detents > 1)
         {
             int roundVal = Mathf.RoundToInt(currPos * (detents - 1));
-            currPos = (float) roundVal / (float) (detents - 1);
+            currPos = (float) roundVal / (detents - 1);
         }
 
         if (centerDetent && Mathf.Abs(currPos - 0.5f) <= centerDetentThreshold)
@@ -157,7 +155,7 @@ public class Knob : MonoBehaviour, IDragHandler, IEndDragHandler, IPointerEnterH
 
             deltaAccum += mouseDeltaMultiplier * (((data.delta.x / 300.0f) + (data.delta.y / 300.0f)));
 
-            if (((detents > 1 && Mathf.Abs(deltaAccum) >= 1f/((float) detents)) || detents <= 1) && (!centerDetent || Mathf.Abs(currPos - 0.5f) > centerDetentThreshold || Mathf.Abs(deltaAccum) > centerDetentThreshold))
+            if (((detents > 1 && Mathf.Abs(deltaAccum) >= 1f/detents) || detents <= 1) && (!centerDetent || Mathf.Abs(currPos - 0.5f) > centerDetentThreshold || Mathf.Abs(deltaAccum) > centerDetentThreshold))
             {
                 AudioManager.manager.playKnobDetent(-1);
                 currPos += deltaAccum;

@@ -32,8 +32,7 @@ public class PatchCableRenderer : MonoBehaviour
     {
         RectTransform rect = GetComponent<RectTransform>();
         Image img = GetComponent<Image>();
-        Vector2 size = new Vector2(width, (start-end).magnitude/img.canvas.scaleFactor);
-        rect.sizeDelta = size;
+        rect.sizeDelta = new Vector2(width, (start-end).magnitude/img.canvas.scaleFactor);
         rect.transform.position = new Vector3(start.x,start.y,0);
         rect.localRotation = Quaternion.Euler(0, 0, Mathf.Rad2Deg*Mathf.Atan2(end.y-start.y, end.x-start.x)-90);
         rect.localScale = Vector3.one;

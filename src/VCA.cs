@@ -10,7 +10,7 @@ public class VCA : ModuleBase
         {
             if(i+1 < inputs.Count)
             {
-                outputs[i].currValue.value = Mathf.RoundToInt(inputs[i].currValue.value * gainMultiplier * ((float)Mathf.Max(inputs[i+1].currValue.value, 0) / 100f));
+                outputs[i].currValue.value = Mathf.RoundToInt(inputs[i].currValue.value * gainMultiplier * (Mathf.Max(inputs[i+1].currValue.value, 0) / 100f));
             }
         }
 
